@@ -14,7 +14,6 @@ using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps.Serialization;
 using Microsoft.Win32;
-using MessageBoxExLib;
 using System.Windows.Threading;
 using Microsoft.Windows.Controls.Ribbon;
 
@@ -906,8 +905,8 @@ namespace NorlaLia
                 if (autoTest.closeRequested)
                 {
                     // Close does not end this loop; it goes on polling until a finish or skip flag
-                    // is set.
-                    Close();
+                    // is set. WPF only allows Close on the window's own thread.
+                    Dispatcher.Invoke(new Action(Close));
                 }
                 if (autoTest.capchaRaised)
                 {

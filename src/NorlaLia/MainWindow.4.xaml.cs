@@ -13,7 +13,6 @@ using System.IO;
 
 using NorriVo;
 
-using MessageBoxExLib;
 using System.Reflection;
 using System.Web;
 using System.Text.RegularExpressions;
@@ -22,7 +21,6 @@ using Microsoft.Win32;
 using System.Net;
 using ColorPicker;
 using System.Diagnostics;
-using MarkupConverter;
 using System.Text;
 using System.Windows.Threading;
 

@@ -15,7 +15,6 @@ using System.IO;
 using System.Threading;
 using System.Xml;
 using NorriVo;
-using MessageBoxExLib;
 
 using System.Web;
 
@@ -120,7 +119,7 @@ namespace NorlaLia
                                        + configList["se_requests_limit"] 
                                        + configList["se_perc"] 
                                        + configList["se_words_in_request"] 
-                                       + configList["se_sleep_before_request_text"]
+                                       + configList["se_sleep_before_request_for_text"]
                                        + configList["se_found_limit_for_text"]
                                        + configList["se_requests_limit_for_text"]
                                        + configList["se_perc_for_text"]

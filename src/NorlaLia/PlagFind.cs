@@ -5,10 +5,8 @@ using System.Threading;
 using System.Windows;
 using System.Net;
 using System.Windows.Forms;
-using RibbonControlsSamples;
 using System.Collections;
 using System.Linq;
-using WindowsFormsApplication1;
 
 namespace NorlaLia
 {

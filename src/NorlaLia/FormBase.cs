@@ -1,0 +1,6 @@
+namespace NorlaLia
+{
+    public class FormBase : System.Windows.Forms.Form
+    {
+    }
+}

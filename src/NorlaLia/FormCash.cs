@@ -1,0 +1,6 @@
+namespace NorlaLia
+{
+    public class FormCash : System.Windows.Forms.Form
+    {
+    }
+}

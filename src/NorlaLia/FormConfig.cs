@@ -1,0 +1,6 @@
+namespace NorlaLia
+{
+    public class FormConfig : System.Windows.Forms.Form
+    {
+    }
+}

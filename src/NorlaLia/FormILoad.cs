@@ -1,0 +1,10 @@
+namespace NorlaLia
+{
+    public class FormILoad : System.Windows.Forms.Form
+    {
+        public string GetContent()
+        {
+            return "";
+        }
+    }
+}

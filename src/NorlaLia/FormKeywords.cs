@@ -1,0 +1,6 @@
+namespace NorlaLia
+{
+    public class FormKeywords : System.Windows.Forms.Form
+    {
+    }
+}

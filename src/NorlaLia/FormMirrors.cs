@@ -1,0 +1,6 @@
+namespace NorlaLia
+{
+    public class FormMirrors : System.Windows.Forms.Form
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NorlaLia
+{
+    public class FormSpellImp : System.Windows.Forms.Form
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NorlaLia
+{
+    public class FormSynImp : System.Windows.Forms.Form
+    {
+    }
+}

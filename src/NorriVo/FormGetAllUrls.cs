@@ -1,0 +1,10 @@
+namespace NorriVo
+{
+    public class FormGetAllUrls : System.Windows.Forms.Form
+    {
+        public string GetUrlsFromForm()
+        {
+            return "";
+        }
+    }
+}
