@@ -5,6 +5,8 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Text; 
+using System.Text.RegularExpressions;
+using System.Linq;
 using System.Media;
 using System.Windows;
 using System.Windows.Controls;
@@ -182,9 +184,9 @@ namespace NorlaLia
 
 
         /// <summary>
-        /// Colours occurrences of text in the document, using the background when isUnderLine is
-        /// true and the foreground otherwise. With multiMark false the loop starts from the index
-        /// of targetText within text rather than from zero.
+        /// Colours each occurrence of the phrase text in the document, using the background when
+        /// isUnderLine is true and the foreground otherwise. With multiMark false the search
+        /// starts from the index of targetText within text rather than from zero.
         /// </summary>
         private void HighlightTextNew(RichTextBox target, string text, Brush hColor, bool isUnderLine, string targetText, bool multiMark = true)
         {
@@ -199,69 +201,39 @@ namespace NorlaLia
                 if (!multiMark)
                 {
 
-                    startIndex = text.IndexOf(targetText);
+                    startIndex = Math.Max(0, text.IndexOf(targetText));
                 }
                 var allText = GetTextFixed(target);
-                // The bound is re-evaluated every pass and counts targetText only in the first run
-                // of the document, not in the whole text.
-                for (int k = startIndex; k < CountStringOccurrences(target.Document.ContentStart.GetTextInRun(LogicalDirection.Forward), targetText); k++)
+                // Formatting splits runs but leaves the joined run text as it was, so the offsets
+                // of all matches stay valid while they are coloured one by one.
+                foreach (Match match in PhraseRegex(text).Matches(allText, Math.Min(startIndex, allText.Length)))
                 {
-                    string docText = "";
-                    // Rebuilds the run-joined document text on each pass; for a document of n runs
-                    // this costs O(n) per iteration, and string concatenation makes it quadratic
-                    // in total length.
-                    for (TextPointer text2 = target.Document.ContentStart; text2 != null; text2 = text2.GetNextContextPosition(LogicalDirection.Forward))
+                    TextRange range = BodyOfFinder(target.Document.ContentStart, null, match.Index, match.Index + match.Length);
+                    if (isUnderLine)
                     {
-                        
-                        var p = text2.GetTextInRun(LogicalDirection.Forward);
-                        docText += p;
-
+                        range.ApplyPropertyValue(FlowDocument.BackgroundProperty, hColor);
                     }
-
-                  
-                    // Each match is searched and formatted on a thread-pool task, while the
-                    // TextRange and TextPointer objects belong to the dispatcher thread.
-                    Task.Run(() =>
+                    else
                     {
-                        int startInBorder;
-                        int searchpos;
-                        int endpos;
-
-                        // The search starts at k+1, so a match at index 0 of docText is never
-                        // found.
-                        startInBorder = docText.IndexOf(text, k+1 );
-                        Brush color = hColor;
-                        if (startInBorder >= 0)
-                        {
-                            searchpos = startInBorder;
-                            // The range covers one position, from searchpos to searchpos + 1.
-                            endpos = searchpos + 1;
-
-
-                            TextRange range;
-                            range = BodyOfFinder(
-                                target.Document.ContentStart,
-                                new TextRange(target.Document.ContentStart, target.Document.ContentEnd), searchpos, endpos);
-
-                            if(isUnderLine)
-                            {
-                                range.ApplyPropertyValue(FlowDocument.BackgroundProperty, color);
-                            }
-                            else
-                            {
-                                range.ApplyPropertyValue(FlowDocument.ForegroundProperty, color);
-                            }
-                           
-                            range.Start.Paragraph.BringIntoView();
-                        }
-
-                    });
-                  
+                        range.ApplyPropertyValue(FlowDocument.ForegroundProperty, hColor);
+                    }
                 }
                 // Restores the remembered selection and sets its foreground to black.
                 target.Selection.Select(tr.Start, tr.End);
                 target.Selection.ApplyPropertyValue(FlowDocument.ForegroundProperty, Brushes.Black);
             }));
+        }
+
+        /// <summary>
+        /// Finds the words of a phrase, as HtmlRemoval.RemoveNoWords leaves them, in any case and
+        /// whatever non-word characters stand between them in the document.
+        /// </summary>
+        private static Regex PhraseRegex(string phrase)
+        {
+            const string letter = "a-zA-Zа-яА-Я0-9";
+            string[] words = phrase.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            return new Regex("(?<![" + letter + "])" + string.Join("[^" + letter + "]+", words.Select(Regex.Escape)) + "(?![" + letter + "])",
+                             RegexOptions.IgnoreCase);
         }
 
         /// <summary>
@@ -287,40 +259,33 @@ namespace NorlaLia
             return e;
         }
         /// <summary>
-        /// Walks context positions from the start of the document, adding the number of non-empty
-        /// words between delimiters in each step until the count exceeds j, then offsets from that
-        /// position. The result depends on word counts per run, not on a plain character index.
+        /// Walks the text runs from the start of the document and returns the position j
+        /// characters in, counting characters as GetTextFixed joins the runs.
         /// </summary>
         public TextPointer BodyOfGraph(TextPointer p, int j)
         {
-            char[] charList = { ' ', '.', ',', '!', '?', '\n', '\t', '\r' };
             TextPointer navigator = p.DocumentStart;
-            TextPointer next = null;
             int ret = 0;
 
-            // Stops early at the document end; next is then null for the final range.
-            while (ret <= j)
+            // Stops at the document end, which is then the position returned.
+            while (navigator.GetNextContextPosition(LogicalDirection.Forward) != null)
             {
-                next = navigator.GetNextContextPosition(LogicalDirection.Forward);
-                if (next == null)
-                    break;
-                TextRange range = new TextRange(navigator, next);
-
-                string[] arrInfo = range.Text.Split(charList, StringSplitOptions.RemoveEmptyEntries);
-                ret += arrInfo.Length;
-                navigator = next;
+                if (navigator.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
+                {
+                    int length = navigator.GetTextRunLength(LogicalDirection.Forward);
+                    if (ret + length >= j)
+                        return navigator.GetPositionAtOffset(j - ret);
+                    ret += length;
+                }
+                navigator = navigator.GetNextContextPosition(LogicalDirection.Forward);
             }
 
-            // Backs off the length of the last examined step so that the GetPositionAtOffset below
-            // starts from a known count.
-            ret = ret - ((new TextRange(navigator, next)).Text).Length;
-
-            return navigator.GetPositionAtOffset(j - ret);
+            return navigator;
         }
 
         /// <summary>
-        /// Underlines places where the word sequence of text appears in the document, comparing
-        /// word by word after splitting on the same delimiters as BodyOfGraph.
+        /// Underlines each occurrence of the word or phrase text in the document, as whole words
+        /// in any case.
         /// </summary>
         private void HighlightText(RichTextBox target, string text, Brush hColor, bool isUnderLine, string targetText, bool multiMark = true)
         {
@@ -333,78 +298,13 @@ namespace NorlaLia
                 if (!multiMark)
                 {
 
-                    startIndex = text.IndexOf(targetText);
+                    startIndex = Math.Max(0, text.IndexOf(targetText));
                 }
-                for (int k = startIndex; k < CountStringOccurrences(target.Document.ContentStart.GetTextInRun(LogicalDirection.Forward), targetText); k++)
+                var allText = GetTextFixed(target);
+                foreach (Match match in PhraseRegex(text).Matches(allText, Math.Min(startIndex, allText.Length)))
                 {
-                    var docText = getText(target);
-
-                    char[] charList = { ' ', '.', ',', '!', '?', '\n', '\t', '\r' };
-
-                    // Both sides are split on identical delimiters so the words line up for
-                    // comparison.
-                    string[] arrInfo = docText.Split(charList, StringSplitOptions.RemoveEmptyEntries);
-                    string[] border = text.Split(charList, StringSplitOptions.RemoveEmptyEntries);
-                    Task.Run(() =>
-                    {
-                        int startInBorder = 0;
-                        
-                        for (int i = 0; i < arrInfo.Length; i++)
-                        {
-                            startInBorder = -1;
-
-                            bool equals = true;
-                            // Compares border against arrInfo starting at word i; a window that
-                            // would run past the end of arrInfo counts as no match.
-                            for (int j = i; j < border.Length + i; j++)
-                            {
-                                if ((border.Length + i - 1) >= arrInfo.Length)
-                                {
-                                    equals = false;
-                                    break;
-                                }
-                                if (arrInfo[j] != border[j - i])
-                                {
-                                    equals = false;
-                                    break;
-                                }
-                                else
-                                {
-                                    // Keeps the position in text of the last matched word; this
-                                    // becomes the start offset handed to BodyOfFinder.
-                                    startInBorder = text.IndexOf(arrInfo[j]);
-                                }
-                            }
-                            // Only the first outer pass, k equal to zero, may apply the underline.
-                            if (equals && (k != 0))
-                            {
-                                equals = false;
-                            }
-
-                            if (equals)
-                            {
-                                int startInBorder2;
-                                startInBorder2 = text.IndexOf(targetText, k + startIndex);
-                                if (startInBorder2 >= 0)
-                                {
-                                    TextRange range;
-                                    range = BodyOfFinder(
-                                        target.Document.ContentStart,
-                                        new TextRange(target.Document.ContentStart, target.Document.ContentEnd), startInBorder, startInBorder + border.Length);
-
-                                    range.ApplyPropertyValue(Inline.TextDecorationsProperty,
-                                               TextDecorations.Underline);
-                                    range.Start.Paragraph.BringIntoView();
-
-                                    // Advances k inside the task; k is the captured loop variable
-                                    // of the outer for, so this also moves the outer loop.
-                                    k += startInBorder + text.Length - 1;
-                                }
-
-                            }
-                        }
-
-                    });
+                    TextRange range = BodyOfFinder(target.Document.ContentStart, null, match.Index, match.Index + match.Length);
+                    range.ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Underline);
                 }
                 target.Selection.Select(tr.Start, tr.End);
                 target.Selection.ApplyPropertyValue(FlowDocument.ForegroundProperty, Brushes.Black);
