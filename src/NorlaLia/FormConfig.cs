@@ -91,6 +91,12 @@ namespace NorlaLia
             Close();
         }
 
+        // FormKeywords is shown without blocking, where DialogResult alone does not close the form.
+        private void buttonCancel_Click(object sender, System.EventArgs e)
+        {
+            Close();
+        }
+
         #region Windows Form Designer generated code
         private void InitializeComponent()
         {
@@ -140,6 +146,7 @@ namespace NorlaLia
             this.buttonCancel.TabIndex = 3;
             this.buttonCancel.Text = "Отмена";
             this.buttonCancel.UseVisualStyleBackColor = true;
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
             // 
             // FormConfig
             // 
