@@ -217,6 +217,7 @@ namespace NorlaLia
                     {
                         range.ApplyPropertyValue(FlowDocument.ForegroundProperty, hColor);
                     }
+                    range.Start.Paragraph.BringIntoView();
                 }
                 // Restores the remembered selection and sets its foreground to black.
                 target.Selection.Select(tr.Start, tr.End);
@@ -305,6 +306,7 @@ namespace NorlaLia
                 {
                     TextRange range = BodyOfFinder(target.Document.ContentStart, null, match.Index, match.Index + match.Length);
                     range.ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Underline);
+                    range.Start.Paragraph.BringIntoView();
                 }
                 target.Selection.Select(tr.Start, tr.End);
                 target.Selection.ApplyPropertyValue(FlowDocument.ForegroundProperty, Brushes.Black);
