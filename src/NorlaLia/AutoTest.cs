@@ -129,8 +129,8 @@ namespace NorlaLia{
                 try { commonVersion.Load("http://updates.example/xml_data/version.xml"); } catch { }
                 XmlNode commonVersionElement = commonVersion.GetElementById("version_id");          // Загрузка обновленного с сайта конфига и версии программы из сети
 
-                // Проверка доступности новых версий программы и настроек
-                for (int i = 0; i < elemList.Count; i++)
+                // Проверка доступности новых версий программы и настроек (настройки - если сайт ответил)
+                for (int i = 0; i < elemList.Count && commonElemList.Count > 0; i++)
                 {
                     if ((elemList.Item(i).Attributes.GetNamedItem("TAB").InnerText == "se") & (elemList.Item(i).Attributes.GetNamedItem("SSN") != null))
                     {
