@@ -15,6 +15,7 @@ namespace NorlaLia
     public class FormILoad : System.Windows.Forms.Form
     {
         private string content = "";
+        private string loadedUrl;
 
         public FormILoad()
         {
@@ -29,6 +30,7 @@ namespace NorlaLia
         private void buttonLoad_Click(object sender, EventArgs e)
         {
             content = "";
+            loadedUrl = textBoxUrl.Text.Trim();
             XmlDocument config = new XmlDocument();
             try
             {
@@ -46,6 +48,13 @@ namespace NorlaLia
             {
                 labelStatus.Text = "Ошибка: " + ex.Message;
             }
+        }
+
+        // OK loads the typed address when it has not been loaded yet
+        private void buttonOk_Click(object sender, EventArgs e)
+        {
+            if (textBoxUrl.Text.Trim() != loadedUrl)
+                buttonLoad_Click(sender, e);
         }
 
         #region Windows Form Designer generated code
@@ -102,6 +111,7 @@ namespace NorlaLia
             this.buttonOk.TabIndex = 4;
             this.buttonOk.Text = "OK";
             this.buttonOk.UseVisualStyleBackColor = true;
+            this.buttonOk.Click += new System.EventHandler(this.buttonOk_Click);
             // 
             // buttonCancel
             // 

@@ -10,7 +10,7 @@ namespace NorlaLia.Tests
     public class ImportDialogsTests
     {
         [Fact]
-        public void FormILoad_DownloadsThePageAndFixesItsEncoding()
+        public void FormILoad_OkDownloadsTheTypedPageAndFixesItsEncoding()
         {
             string agentSeen = null;
             using (var server = new LocalServer(context =>
@@ -23,7 +23,7 @@ namespace NorlaLia.Tests
                 DataFile.Drive(form, f =>
                 {
                     DataFile.Find<TextBox>(f, "textBoxUrl").Text = server.Url;
-                    DataFile.Click(f, "buttonLoad");
+                    DataFile.Click(f, "buttonOk");
                 });
                 Assert.Equal("<meta charset=\"utf-8\"><p>Текст страницы</p>", form.GetContent());
                 Assert.StartsWith("Mozilla", agentSeen);
