@@ -554,6 +554,33 @@ namespace NorlaLia
             if (frs1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 LoadMirrors();
         }
+        //режимы проверки
+        private void comboBoxMode_SelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (e.NewValue == null)
+                return;
+
+            // Значения группы идут в том же порядке, в каком RibbonWindow_Activated собирает configListModes
+            string[] modeKeys = { "se_sleep_before_request", "se_found_limit", "se_requests_limit", "se_perc", "se_words_in_request",
+                                  "se_sleep_before_request_for_text", "se_found_limit_for_text", "se_requests_limit_for_text",
+                                  "se_perc_for_text", "se_words_in_request_for_text", "lo_words_in_request", "lo_words_in_request_for_text" };
+            XmlDocument xdq = new XmlDocument();
+            xdq.Load(appDir + "config/config_modes.xml");
+            XmlDocument xd = new XmlDocument();
+            xd.Load(appDir + "config/config.xml");
+            foreach (XmlNode group in xdq.GetElementsByTagName("confgroup"))
+            {
+                if (group.Attributes.GetNamedItem("DESC").InnerText.Split('-')[0] != e.NewValue.ToString())
+                    continue;
+                for (int i = 0; i < modeKeys.Length && i < group.ChildNodes.Count; i++)
+                {
+                    configList[modeKeys[i]] = group.ChildNodes.Item(i).InnerText;
+                    xd.GetElementById(modeKeys[i]).InnerText = configList[modeKeys[i]];
+                }
+            }
+            // DOCTYPE сохраняется вместе с документом
+            xd.Save(appDir + "config/config.xml");
+        }
         //домены
         private void comboBoxDomainsMainParent_LostFocus(object sender, System.Windows.Input.KeyboardFocusChangedEventArgs e)
         {
