@@ -40,6 +40,10 @@ namespace NorlaLia
         private ObservableCollection<Person> rows = new ObservableCollection<Person>();
         private List<List<string>> synBase2 = new List<List<string>>();
         private List<string> spellBase = new List<string>();
+        // Параметры режима проверки, в порядке значений группы config_modes.xml
+        private static readonly string[] modeKeys = { "se_sleep_before_request", "se_found_limit", "se_requests_limit", "se_perc", "se_words_in_request",
+                                                      "se_sleep_before_request_for_text", "se_found_limit_for_text", "se_requests_limit_for_text",
+                                                      "se_perc_for_text", "se_words_in_request_for_text", "lo_words_in_request", "lo_words_in_request_for_text" };
 
         // Таймеры и синхронизация
         private System.Windows.Forms.Timer myTimer = new System.Windows.Forms.Timer();

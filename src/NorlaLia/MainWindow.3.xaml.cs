@@ -560,10 +560,6 @@ namespace NorlaLia
             if (e.NewValue == null)
                 return;
 
-            // Значения группы идут в том же порядке, в каком RibbonWindow_Activated собирает configListModes
-            string[] modeKeys = { "se_sleep_before_request", "se_found_limit", "se_requests_limit", "se_perc", "se_words_in_request",
-                                  "se_sleep_before_request_for_text", "se_found_limit_for_text", "se_requests_limit_for_text",
-                                  "se_perc_for_text", "se_words_in_request_for_text", "lo_words_in_request", "lo_words_in_request_for_text" };
             XmlDocument xdq = new XmlDocument();
             xdq.Load(appDir + "config/config_modes.xml");
             XmlDocument xd = new XmlDocument();
