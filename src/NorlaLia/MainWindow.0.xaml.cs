@@ -41,6 +41,7 @@ namespace NorlaLia
         private List<List<string>> synBase2 = new List<List<string>>();
         private List<string> spellBase = new List<string>();
         // Параметры режима проверки, в порядке значений группы config_modes.xml
+        // (тот же порядок, что у configListModes в RibbonWindow_Activated)
         private static readonly string[] modeKeys = { "se_sleep_before_request", "se_found_limit", "se_requests_limit", "se_perc", "se_words_in_request",
                                                       "se_sleep_before_request_for_text", "se_found_limit_for_text", "se_requests_limit_for_text",
                                                       "se_perc_for_text", "se_words_in_request_for_text", "lo_words_in_request", "lo_words_in_request_for_text" };

@@ -114,10 +114,21 @@ namespace NorlaLia
                 comboBoxMode.Items.Clear();
             
                 // Собираем комбинацию текущих параметров проверки
-                string configListModes = string.Concat(modeKeys.Select(key => configList[key]));
+                string configListModes = configList["se_sleep_before_request"] 
+                                       + configList["se_found_limit"] 
+                                       + configList["se_requests_limit"] 
+                                       + configList["se_perc"] 
+                                       + configList["se_words_in_request"] 
+                                       + configList["se_sleep_before_request_for_text"]
+                                       + configList["se_found_limit_for_text"]
+                                       + configList["se_requests_limit_for_text"]
+                                       + configList["se_perc_for_text"]
+                                       + configList["se_words_in_request_for_text"]
+                                       + configList["lo_words_in_request"]
+                                       + configList["lo_words_in_request_for_text"];
 
                 // Built per group from its child nodes in document order, so a mode matches only
-                // if its children list the same values in the same order as modeKeys.
+                // if its children list the same values in the same order as the keys above.
                 string compareValues = "";
 
             
