@@ -246,8 +246,8 @@ namespace NorlaLia
         }
 
         /// <summary>
-        /// Guesses a file's encoding from its first four bytes. Any of the listed byte-order marks
-        /// maps to Encoding.Unicode, and no mark maps to the system ANSI code page.
+        /// Guesses a file's encoding from its first four bytes. Each listed byte-order mark maps to
+        /// its own encoding, and no mark maps to the system ANSI code page.
         /// </summary>
         public static Encoding GetEncoding(string filePath)
         {
@@ -259,13 +259,10 @@ namespace NorlaLia
                 // If the file is shorter than four bytes, the unread array slots stay zero, so
                 // only real marks can match.
                 fs.Read(bom, 0, 4);                
-                if ((bom[0] == 0xef && bom[1] == 0xbb && bom[2] == 0xbf) || 
-                    (bom[0] == 0xff && bom[1] == 0xfe) ||               
-                    (bom[0] == 0xfe && bom[1] == 0xff) ||                
-                    (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff)) 
-                { 
-                    dEncoding = Encoding.Unicode;
-                }
+                if (bom[0] == 0xef && bom[1] == 0xbb && bom[2] == 0xbf) dEncoding = Encoding.UTF8;
+                else if (bom[0] == 0xff && bom[1] == 0xfe) dEncoding = Encoding.Unicode;
+                else if (bom[0] == 0xfe && bom[1] == 0xff) dEncoding = Encoding.BigEndianUnicode;
+                else if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) dEncoding = new UTF32Encoding(true, true);
                 else
                 {
                     dEncoding = Encoding.Default;

@@ -96,14 +96,22 @@ namespace NorlaLia.Tests
         [Fact]
         public void GetEncoding_ReadsTheByteOrderMark()
         {
-            string withBom = Path.GetTempFileName();
+            string utf8 = Path.GetTempFileName();
+            string utf16 = Path.GetTempFileName();
+            string bigEndian = Path.GetTempFileName();
             string without = Path.GetTempFileName();
-            File.WriteAllBytes(withBom, new byte[] { 0xEF, 0xBB, 0xBF, 0x41 });
+            File.WriteAllBytes(utf8, new byte[] { 0xEF, 0xBB, 0xBF, 0x41 });
+            File.WriteAllBytes(utf16, new byte[] { 0xFF, 0xFE, 0x41, 0x00 });
+            File.WriteAllBytes(bigEndian, new byte[] { 0xFE, 0xFF, 0x00, 0x41 });
             File.WriteAllBytes(without, new byte[] { 0x41, 0x42 });
 
-            Assert.Equal(Encoding.Unicode, HtmlRemoval.GetEncoding(withBom));
+            Assert.Equal(Encoding.UTF8, HtmlRemoval.GetEncoding(utf8));
+            Assert.Equal(Encoding.Unicode, HtmlRemoval.GetEncoding(utf16));
+            Assert.Equal(Encoding.BigEndianUnicode, HtmlRemoval.GetEncoding(bigEndian));
             Assert.Equal(Encoding.Default, HtmlRemoval.GetEncoding(without));
-            File.Delete(withBom);
+            File.Delete(utf8);
+            File.Delete(utf16);
+            File.Delete(bigEndian);
             File.Delete(without);
         }
 
