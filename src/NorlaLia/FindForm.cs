@@ -18,8 +18,8 @@ namespace NorlaLia
         private void ReplaceAll(RichTextBox target, string search, string replace,
                            RegexOptions ro)
         {
-            // The term is used as a regex pattern as given, without the escaping FindNext applies.
-            Regex re = new Regex(search, ro);
+            // The term is escaped, as FindNext does, so it is matched literally.
+            Regex re = new Regex(Regex.Escape(search), ro);
             TextPointer myTextPointer = target.Document.ContentStart;
             TextRange textRange = new TextRange(target.Document.ContentStart,
                                         target.Document.ContentEnd);
@@ -266,24 +266,21 @@ namespace NorlaLia
                 }
 
                 Regex theRegex;
-                bool searchBackWard = false;
                 if (ld == LogicalDirection.Backward)
                 {
                     ro = ro | RegexOptions.RightToLeft;
-                    searchBackWard = true;
                 }
                 TextRange textRange = new TextRange(target.Document.ContentStart,
                                                 target.Document.ContentEnd);
                 theRegex = new Regex(search, ro);
+                // contentEnd already ends at the selection end, so a forward search starts there.
                 int startIndex = contentEnd.Length;
-                int selectedLength = target.Selection.Text.Length;
                 if (ld == LogicalDirection.Backward)
                 {
                     startIndex--;
                 }
 
-                Match theMatch = theRegex.Match(contentStart,
-                                       startIndex + (searchBackWard ? 0 : selectedLength));
+                Match theMatch = theRegex.Match(contentStart, startIndex);
 
                 // Exceptions from mapping and selecting are shown to the user. Earlier failures
                 // are caught below and only return -1.
@@ -297,7 +294,7 @@ namespace NorlaLia
                         // The walk sums text-run lengths to find the run holding the match.
                         // Example: runs of 5 and 8 characters and a match at 7 stop in the second
                         // run with remainCharsOld 5, so the pointer moves 2 into that run.
-                        while (remainChars <= theMatch.Index + 1)
+                        while (remainChars <= theMatch.Index)
                         {
                             remainCharsOld = remainChars;
                             start = start.GetNextContextPosition(LogicalDirection.Forward);
