@@ -123,10 +123,10 @@ namespace NorlaLia{
 
                 // Конфигурация с сайта - файл конфигурации + версия  
                 XmlDocument commonAppConfig = new XmlDocument();                
-                try { commonAppConfig.Load("http://updates.example/xml_data/config.xml"); } catch { }
+                try { commonAppConfig.Load("https://updates.example/xml_data/config.xml"); } catch { }
                 XmlNodeList commonElemList = commonAppConfig.GetElementsByTagName("confelem");
                 XmlDocument commonVersion = new XmlDocument();
-                try { commonVersion.Load("http://updates.example/xml_data/version.xml"); } catch { }
+                try { commonVersion.Load("https://updates.example/xml_data/version.xml"); } catch { }
                 XmlNode commonVersionElement = commonVersion.GetElementById("version_id");          // Загрузка обновленного с сайта конфига и версии программы из сети
 
                 // Проверка доступности новых версий программы и настроек (настройки - если сайт ответил)
@@ -207,7 +207,7 @@ namespace NorlaLia{
                         }
 
                         if (button == "Да"){
-                            System.Diagnostics.Process.Start("http://updates.example/fckeditor_content/file/PlagiataNETSetup.exe");
+                            System.Diagnostics.Process.Start("https://updates.example/fckeditor_content/file/PlagiataNETSetup.exe");
                             closeRequested = true; isSettingsChanged = false;
                         }
                     }
@@ -304,7 +304,7 @@ namespace NorlaLia{
                 }
                 catch (Exception ex)
                 {
-                   
+                    if (ex is WebException && ((WebException)ex).Response != null) ((WebException)ex).Response.Close();
                 if (ex.Message.Contains("503")) htmlres = "ERROR 503";
                     else if (ex.Message.Contains("403")) htmlres = "ERROR 403";
                     else if (ex.Message.Contains("999")) htmlres = "ERROR 999";
@@ -315,7 +315,7 @@ namespace NorlaLia{
                 if ((htmlres.Contains(spamIndicator)) && (spamIndicator != "")) htmlres = "ERROR 007";
                 if ((htmlres.Contains(spamIndicator2)) && (spamIndicator2 != "")) htmlres = "ERROR 007";
 
-                if ( (htmlres == "ERROR 503") || (htmlres == "ERROR 403") || (htmlres == "ERROR 999") || (htmlres == "ERROR 007") || ((reTryCount > 5) && (reTryCount < 10)) )
+                if ( (htmlres == "ERROR 503") || (htmlres == "ERROR 403") || (htmlres == "ERROR 999") || (htmlres == "ERROR 007") || ((reTryCount > 5) && (reTryCount < 10) && !htmlres.Contains(connectIndicator)) )
                 {
                     waitHandleCapcha.Reset();
                     capchaUrl = downloadString;

@@ -241,6 +241,8 @@ namespace NorlaLia
 		
         		catch (Exception e)
 				{
+                    // A blocking status comes with a response that holds the connection until closed.
+                    if (e is WebException && ((WebException)e).Response != null) ((WebException)e).Response.Close();
                     // The status is read from the exception message text, so only the codes listed
                     // here are recognised. Any other failure becomes "ERROR 000" plus the message,
                     // which ends the loop without a retry.

@@ -94,9 +94,8 @@ namespace NorlaLia
                         if (userNoPre)
                         {
                             string[] nopre = line.Split(deli, StringSplitOptions.None);
-                            // A user line without "::" makes nopre[1] throw, which ends loading
-                            // and returns the lines read so far.
-                            syns.Add(nopre[1]);
+                            // A user line without "::" has nothing after it and gives "".
+                            syns.Add(nopre.Length > 1 ? nopre[1] : "");
                         }
                         else
                         {
@@ -204,9 +203,9 @@ namespace NorlaLia
                         string[] wordSplit = line.Split(deli2, StringSplitOptions.None);
                         int setBackNormalWordsIndex = -1;
                         List<string> wordSplitToList = new List<string>();
-                        // An empty user line adds an empty group, so positions in the result still
-                        // follow the user file's lines.
-                        if (wordSplit[0] == "" & wordSplit.Length == 1)
+                        // A user line without "::", an empty one too, adds an empty group, so
+                        // positions in the result still follow the user file's lines.
+                        if (wordSplit.Length == 1)
                         {
                             syns.Add(wordSplitToList);
                             continue;
