@@ -74,7 +74,9 @@ namespace NorlaLia
                  TextRange range = new TextRange(
               target.Document.ContentStart,
               target.Document.ContentEnd);
-                 // Load replaces the whole document content, not just the selection.
+                 // Load replaces the whole document content, not just the selection. copyRTF left
+                 // the stream at its end, so it is read from the start.
+                 streamForRTFCopy.Position = 0;
                  range.Load(streamForRTFCopy, DataFormats.Rtf);
                  streamForRTFCopy.Dispose();
              }));
@@ -426,7 +428,7 @@ namespace NorlaLia
 
                         // A Word file loaded through this dialog cannot be saved back in place; it
                         // becomes a new document so Save As must be used.
-                        if (!openFileDialog.FileName.EndsWith("doc") & !openFileDialog.FileName.EndsWith("docx"))
+                        if (!openFileDialog.FileName.EndsWith("doc", StringComparison.OrdinalIgnoreCase) & !openFileDialog.FileName.EndsWith("docx", StringComparison.OrdinalIgnoreCase))
                         {
                             openedFile = openFileDialog.FileName;
                             Save.IsEnabled = true;
@@ -465,7 +467,7 @@ namespace NorlaLia
                 if (FileOpen(fileName))
                 {
                     mruManager.Add(fileName);
-                    if (!fileName.EndsWith("doc") & !fileName.EndsWith("docx"))
+                    if (!fileName.EndsWith("doc", StringComparison.OrdinalIgnoreCase) & !fileName.EndsWith("docx", StringComparison.OrdinalIgnoreCase))
                     {
                         openedFile = fileName;
                         Save.IsEnabled = true;
@@ -489,14 +491,14 @@ namespace NorlaLia
             }
         }
         /// <summary>
-        /// Loads a file into richTextBox1 and returns false only when a plain or RTF read throws. A
-        /// failed Word import shows a message but still returns true, leaving the document cleared.
+        /// Loads a file into richTextBox1 and returns false when the read or the Word import fails; a
+        /// failed Word import shows a message and leaves the document cleared.
         /// </summary>
         private bool FileOpen(string openFileName)
         {
             bool trouble = false;
-            // The extension test is case sensitive and matches any name ending in "doc".
-            if (openFileName.EndsWith("doc") | openFileName.EndsWith("docx"))
+            // The extension test ignores case and matches any name ending in "doc".
+            if (openFileName.EndsWith("doc", StringComparison.OrdinalIgnoreCase) | openFileName.EndsWith("docx", StringComparison.OrdinalIgnoreCase))
             {
                 richTextBox1.Document.Blocks.Clear();
                 try
@@ -535,6 +537,7 @@ namespace NorlaLia
                 catch
                 {
                     System.Windows.MessageBox.Show("Импортировать файл не удалось!");
+                    trouble = true;
                 }
             }
             else
@@ -551,14 +554,13 @@ namespace NorlaLia
                         fileInfo = new FileInfo(openFileName);
                         var text = "";
                         // The buffer is sized by the file's byte length, which is at least the
-                        // character count for any encoding. Each Read copies the full buffer into
-                        // text, including any unused tail from this or an earlier read; those tail
-                        // characters are '\0' on the first read.
+                        // character count for any encoding. Only the characters each Read returns
+                        // are added to text.
                         char[] data = new char[fileInfo.Length];
                         while (streamReader.Peek() >= 0)
                         {
-                            streamReader.Read(data, 0, data.Length);
-                            text += new string(data);
+                            int read = streamReader.Read(data, 0, data.Length);
+                            text += new string(data, 0, read);
                         }
                         data = null;
                         // In URL-test mode the text goes to textBox1 instead of the editor.

@@ -196,7 +196,7 @@ namespace NorlaLia
 
 
                 //Проверка параметров
-                if (linesArray.Length <= 0) return;
+                if (linesArray.Length <= 0) { EnableInterface(); return; }
 
                 //По итогу считываем первую строку и начинаем искать совпадения в этих параметрах
                 worker = new BackgroundWorker();
@@ -596,7 +596,7 @@ namespace NorlaLia
             bool isContains = false;
             for (int i = 0; i < comboBoxDomains.Items.Count; i++)
             {
-                if (comboBoxDomains.Items[i].ToString() == testerDomain)
+                if ((comboBoxDomains.Items[i] is RibbonGalleryItem ? ((RibbonGalleryItem)comboBoxDomains.Items[i]).Content : comboBoxDomains.Items[i]).ToString() == testerDomain)
                     isContains = true;
             }
             // Only new, non-empty domains are written to config/my_sites.xml and added to the
@@ -607,7 +607,7 @@ namespace NorlaLia
                 doc.Load(appDir + "config/my_sites.xml");
                 XmlElement xRoot = doc.DocumentElement;
                 XmlNode childnode = doc.CreateNode(XmlNodeType.Element, "site", null);
-                childnode.InnerText = comboBoxDomainsMainParent.Text.Trim();
+                childnode.InnerText = testerDomain;
                 xRoot.AppendChild(childnode);
                 comboBoxDomains.Items.Add(domainer);
                 comboBoxDomainsMainParent.Text = testerDomain;

@@ -284,6 +284,7 @@ namespace NorlaLia
                 }
                 catch (Exception e)
                 {
+                    if (e is WebException && ((WebException)e).Response != null) ((WebException)e).Response.Close();
                     // HTTP failures are classified by searching the exception message for the
                     // status number. Anything unmatched, such as a timeout, becomes ERROR 000.
                     if (e.Message.Contains("503")) { result = "ERROR 503"; }
@@ -303,10 +304,10 @@ namespace NorlaLia
                 if (result.Contains(spamIndicator) && spamIndicator != "") { result = "ERROR 007"; }
                 if (result.Contains(spamIndicator2) && spamIndicator2 != "") { result = "ERROR 007"; }
 
-                // && binds tighter than ||. Attempts 6 to 9 prompt for a captcha even when the
-                // page looked fine, and the loop keeps going.
+                // && binds tighter than ||. Attempts 6 to 9 prompt for a captcha when the page
+                // lacks connectIndicator, and the loop keeps going.
                 if (result == "ERROR 503" || result == "ERROR 403" || result == "ERROR 999" || result == "ERROR 007"
-                    || counter > 5 && counter < 10
+                    || counter > 5 && counter < 10 && !result.Contains(connectIndicator)
                     ) { raiseCapchaNew(this, downloadString); }
                 else
                 if (result == "ERROR 000") { logic = false; }

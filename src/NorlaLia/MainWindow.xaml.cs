@@ -113,8 +113,8 @@ namespace NorlaLia
                 confElems = xdq.GetElementsByTagName("confgroup");
                 comboBoxMode.Items.Clear();
             
-                // Собираем комбинацию текущих параметров проверки
-                string configListModes = configList["se_sleep_before_request"] 
+                // Собираем комбинацию текущих параметров проверки (без любого из них режим не совпадет)
+                string configListModes = !modeKeys.All(configList.ContainsKey) ? "" : configList["se_sleep_before_request"] 
                                        + configList["se_found_limit"] 
                                        + configList["se_requests_limit"] 
                                        + configList["se_perc"] 
@@ -483,8 +483,9 @@ namespace NorlaLia
 
                     }
 
-                    // Current handler
+                    // Current handler (a missing cache file gets its root element)
                     XmlElement root = xdq.DocumentElement;
+                    if (root == null) root = (XmlElement)xdq.AppendChild(xdq.CreateElement("cash"));
 
                     // Find requests in cash to remove if exists
                     XmlNodeList requests = xdq.GetElementsByTagName("request");
@@ -1062,8 +1063,8 @@ namespace NorlaLia
         public void pastRTFDirect(RichTextBox target)
         {
             TextRange range = new TextRange(target.Document.ContentStart, target.Document.ContentEnd);
-            // Load reads from the stream's current position, so it relies on that position being
-            // where the RTF copy begins.
+            // Load reads from the stream's current position; copyRTFDirect left it at the end.
+            streamForRTFCopy.Position = 0;
             range.Load(streamForRTFCopy, DataFormats.Rtf);
 
             // Need to prevent some abstract errors
