@@ -444,7 +444,7 @@ namespace NorlaLia
         /// Prints the source document from richTextBox1 rather than the results, with the same page
         /// layout as the results print.
         /// </summary>
-        private void RibbonApplicationMenuItem_Click_1(object sender, RoutedEventArgs e)
+        private void RibbonApplicationMenuItemPrint_Click(object sender, RoutedEventArgs e)
         {
             PrintDialog prntDlg = new PrintDialog();
             Nullable<bool> boolDlg = prntDlg.ShowDialog();
@@ -472,7 +472,7 @@ namespace NorlaLia
         /// Previews the source document the same way the results preview does, using the same
         /// in-memory package URI.
         /// </summary>
-        private void RibbonApplicationMenuItem_Click_2(object sender, RoutedEventArgs e)
+        private void RibbonApplicationMenuItemPreview_Click(object sender, RoutedEventArgs e)
         {
 
             Window2 pp = new Window2();
@@ -513,13 +513,13 @@ namespace NorlaLia
             xpsDoc.Close();
         }
         //настройки
-        private void ribbonButtonI1_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonKeywords_Click(object sender, RoutedEventArgs e)
         {
             FormKeywords frs = new FormKeywords();
             frs.Show();
         }
         //выбор источника документа
-        private void ribbonButtonI2_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonLoadPage_Click(object sender, RoutedEventArgs e)
         {
             FormILoad frs = new FormILoad();
             if (System.Windows.Forms.DialogResult.OK == frs.ShowDialog())
@@ -547,7 +547,7 @@ namespace NorlaLia
             }
         }
         //зеркала
-        private void ribbonButtonI3_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonMirrors_Click(object sender, RoutedEventArgs e)
         {
 
             FormMirrors frs1 = new FormMirrors();
@@ -616,7 +616,7 @@ namespace NorlaLia
 
         }
 
-        private void comboBoxDomainsMainParent_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void comboBoxDomainsMainParent_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
 
             // Keeps the combo text as typed, since AddDomain reads this value rather than the
@@ -624,7 +624,7 @@ namespace NorlaLia
             lastComboBoxVal = ((RibbonComboBox)sender).Text.Trim();
         }
 
-        private void ribbonButtonI4_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonCash_Click(object sender, RoutedEventArgs e)
         {
             FormCash frs = new FormCash();
             if (frs.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -739,7 +739,7 @@ namespace NorlaLia
 
         }
         //Кнопочки поиска
-        private void Button01__Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonFind_Click(object sender, RoutedEventArgs e)
         {
             // The find window is shown only when hidden, so a second click does not switch its
             // mode.
@@ -750,7 +750,7 @@ namespace NorlaLia
             }
         }
 
-        private void Button02__Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonReplace_Click(object sender, RoutedEventArgs e)
         {
             if (!finder.Visible)
             {
@@ -759,26 +759,26 @@ namespace NorlaLia
             }
         }
         //Импорт синонимов
-        private void ribbonButtonZ1_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonSynImport_Click(object sender, RoutedEventArgs e)
         {
             FormSynImp frs = new FormSynImp();
             frs.ShowDialog();
         }
         //Импорт дизайнеров
-        private void ribbonButtonZ2_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonSpellImport_Click(object sender, RoutedEventArgs e)
         {
             FormSpellImp frs = new FormSpellImp();
             frs.ShowDialog();
         }
         //Кнопки для управления видом
-        private void ribbonButtonI3_Click_1(object sender, RoutedEventArgs e)
+        private void ribbonButtonUrlMode_Click(object sender, RoutedEventArgs e)
         {
             //Переключение текущей кнопки на старт
             isUrlTest = true;
             currentMode = 1;
             grid2.Visibility = Visibility.Visible;
-            ribbonButtonI4.Visibility = Visibility.Visible;
-            ribbonButtonI3.Visibility = Visibility.Collapsed;
+            ribbonButtonTextMode.Visibility = Visibility.Visible;
+            ribbonButtonUrlMode.Visibility = Visibility.Collapsed;
 
             GroupUrlsI.Visibility = Visibility.Collapsed;
             GroupTextI.Visibility = Visibility.Visible;
@@ -797,7 +797,7 @@ namespace NorlaLia
             ribbonButtonRestart.Visibility = Visibility.Collapsed;
             ribbonButtonClear.Visibility = Visibility.Collapsed;
 
-            GroupFindReplace1.Visibility = Visibility.Collapsed;
+            GroupFindReplace.Visibility = Visibility.Collapsed;
             //Home
             EditTab.Visibility = Visibility.Collapsed;
 
@@ -806,14 +806,14 @@ namespace NorlaLia
             SaveAsURL.Visibility = Visibility.Visible;
         }
 
-        private void ribbonButtonI4_Click_1(object sender, RoutedEventArgs e)
+        private void ribbonButtonTextMode_Click(object sender, RoutedEventArgs e)
         {
             //Переключение текущей кнопки на старт
             isUrlTest = false;
             currentMode = 0;
             grid2.Visibility = Visibility.Collapsed;
-            ribbonButtonI4.Visibility = Visibility.Collapsed;
-            ribbonButtonI3.Visibility = Visibility.Visible;
+            ribbonButtonTextMode.Visibility = Visibility.Collapsed;
+            ribbonButtonUrlMode.Visibility = Visibility.Visible;
 
             GroupUrlsI.Visibility = Visibility.Visible;
             GroupTextI.Visibility = Visibility.Collapsed;
@@ -832,7 +832,7 @@ namespace NorlaLia
             ribbonButtonRestart.Visibility = Visibility.Visible;
             ribbonButtonClear.Visibility = Visibility.Visible;
 
-            GroupFindReplace1.Visibility = Visibility.Visible;
+            GroupFindReplace.Visibility = Visibility.Visible;
             //Home
             EditTab.Visibility = Visibility.Visible;
             //Для урлов
@@ -840,7 +840,7 @@ namespace NorlaLia
             SaveAsURL.Visibility = Visibility.Collapsed;
         }
         //добавить ссылки
-        private void ribbonButtonI8_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonAddLinks_Click(object sender, RoutedEventArgs e)
         {
             FormGetAllUrls ura = new FormGetAllUrls();
             if (ura.ShowDialog() == System.Windows.Forms.DialogResult.OK)

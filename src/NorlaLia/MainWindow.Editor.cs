@@ -627,7 +627,7 @@ namespace NorlaLia
 
         }
 
-        private void Button1_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonPaste_Click(object sender, RoutedEventArgs e)
         {
             richTextBox1.Paste();
         }
@@ -649,7 +649,7 @@ namespace NorlaLia
             docRange.ApplyPropertyValue(TextBlock.FontFamilyProperty, combo.SelectedItem);
         }
 
-        private void ribbonButton1_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonBold_Click(object sender, RoutedEventArgs e)
         {
 
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
@@ -666,7 +666,7 @@ namespace NorlaLia
 
         }
 
-        private void ribbonButton2_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonItalic_Click(object sender, RoutedEventArgs e)
         {
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
 
@@ -676,7 +676,7 @@ namespace NorlaLia
                 tr.ApplyPropertyValue(FontStyleProperty, FontStyles.Italic);
         }
 
-        private void ribbonButton3_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonUnderline_Click(object sender, RoutedEventArgs e)
         {
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
 
@@ -688,7 +688,7 @@ namespace NorlaLia
                 tr.ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Underline);
         }
 
-        private void ribbonButton4_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonStrikethrough_Click(object sender, RoutedEventArgs e)
         {
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
 
@@ -698,25 +698,25 @@ namespace NorlaLia
                 tr.ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Strikethrough);
         }
 
-        private void ribbonButton5_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonAlignLeft_Click(object sender, RoutedEventArgs e)
         {
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
             tr.ApplyPropertyValue(FlowDocument.TextAlignmentProperty, TextAlignment.Left);
         }
 
-        private void ribbonButton6_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonAlignCenter_Click(object sender, RoutedEventArgs e)
         {
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
             tr.ApplyPropertyValue(FlowDocument.TextAlignmentProperty, TextAlignment.Center);
         }
 
-        private void ribbonButton7_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonAlignRight_Click(object sender, RoutedEventArgs e)
         {
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
             tr.ApplyPropertyValue(FlowDocument.TextAlignmentProperty, TextAlignment.Right);
         }
 
-        private void ribbonButton8_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonJustify_Click(object sender, RoutedEventArgs e)
         {
             TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
             tr.ApplyPropertyValue(FlowDocument.TextAlignmentProperty, TextAlignment.Justify);
@@ -737,7 +737,7 @@ namespace NorlaLia
             docRange.ApplyPropertyValue(TextBlock.FontSizeProperty, combo.SelectedItem);
         }
 
-        private void ribbonButton1_2_1_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonHighlightColor_Click(object sender, RoutedEventArgs e)
         {
             ColorPicker.ColorDialog cp = new ColorPicker.ColorDialog();
             var temp = cp.ShowDialog();
@@ -752,7 +752,7 @@ namespace NorlaLia
         }
 
 
-        private void ribbonButton1_2_2_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonTextColor_Click(object sender, RoutedEventArgs e)
         {
             ColorPicker.ColorDialog cp = new ColorPicker.ColorDialog();
             var temp = cp.ShowDialog();
@@ -766,7 +766,7 @@ namespace NorlaLia
         }
 
 
-        private void MenuItem1_Click_About(object sender, RoutedEventArgs e)
+        private void RibbonApplicationMenuItem_Click_About(object sender, RoutedEventArgs e)
         {
             NorlaLia.Windows.Window1 window = new NorlaLia.Windows.Window1();
             window.ShowDialog();

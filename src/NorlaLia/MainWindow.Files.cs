@@ -37,7 +37,7 @@ namespace NorlaLia
         /// fragment and decodes percent-encoded links. The second pass drops unwanted and repeated
         /// lines.
         /// </summary>
-        private void ribbonButtonI9_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonCleanUrls_Click(object sender, RoutedEventArgs e)
         {
             string[] stringSeparators = new string[] { "\r\n" };
 
@@ -86,7 +86,7 @@ namespace NorlaLia
 
 
 
-        private void ribbonButtonI10_Click(object sender, RoutedEventArgs e)
+        private void ribbonButtonLocalBase_Click(object sender, RoutedEventArgs e)
         {
             FormBase ffff = new FormBase();
 
@@ -174,7 +174,7 @@ namespace NorlaLia
             }
         }
 
-        private void image1_MouseLeftButtonUp(object sender, RoutedEventArgs e)
+        private void imageHelp_MouseLeftButtonUp(object sender, RoutedEventArgs e)
         {
             System.Diagnostics.Process.Start("http://vendor.example/plagiatanet_doc.html");
         }
@@ -320,7 +320,7 @@ namespace NorlaLia
             return result;
         }
 
-        private void button1_Click_1(object sender, RoutedEventArgs e)
+        private void ribbonButtonRemoveEditor_Click(object sender, RoutedEventArgs e)
         {
             // richTextBox1 is null after this, so later code that touches it will throw.
             grid1.Children.Remove(richTextBox1);

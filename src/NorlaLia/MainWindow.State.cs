@@ -135,8 +135,8 @@ namespace NorlaLia
             ribbonButtonPause.Visibility = Visibility.Visible;
             ribbonButtonStop.Visibility = Visibility.Visible;
             richTextBox1.IsReadOnly = true;
-            ribbonButtonI3.IsEnabled = false;
-            ribbonButtonI4.IsEnabled = false;
+            ribbonButtonUrlMode.IsEnabled = false;
+            ribbonButtonTextMode.IsEnabled = false;
             comboBoxModeMainParent.IsEnabled = false;
         }
 
@@ -150,8 +150,8 @@ namespace NorlaLia
             ribbonButtonPause.Visibility = Visibility.Collapsed;
             ribbonButtonStop.Visibility = Visibility.Collapsed;
             richTextBox1.IsReadOnly = false;
-            ribbonButtonI3.IsEnabled = true;
-            ribbonButtonI4.IsEnabled = true;
+            ribbonButtonUrlMode.IsEnabled = true;
+            ribbonButtonTextMode.IsEnabled = true;
             comboBoxModeMainParent.IsEnabled = true;
             waitHandlePause.Set();
             isPause = false;

@@ -587,7 +587,7 @@ namespace NorlaLia
         {
             // The first radio button opens links in the browser; otherwise the linked page is
             // loaded into the editor for comparison.
-            if (ribbonRadioButton1.IsChecked == true && ribbonRadioButton1.IsChecked != null)
+            if (ribbonRadioButtonBrowser.IsChecked == true && ribbonRadioButtonBrowser.IsChecked != null)
             {
                 try
                 {
@@ -825,7 +825,7 @@ namespace NorlaLia
             // Returning to the user's text and leaving URL mode first makes the hash below compare
             // the user's document, not a loaded page.
             if (ribbonButtonBack.IsEnabled) { ribbonButtonBack.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Button.ClickEvent)); }
-            if (isUrlTest) { ribbonButtonI4.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Button.ClickEvent)); }
+            if (isUrlTest) { ribbonButtonTextMode.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Button.ClickEvent)); }
 
             try // если html или анализ не открыт то вылетает ошибка и ответ берется только из rtf
             {
