@@ -283,23 +283,23 @@ namespace NorlaLia{
                 Random randomnum = new Random();
                 Thread.Sleep(sleepTime);
 
-                HttpWebRequest re1;
-                re1 = (HttpWebRequest)WebRequest.Create(downloadString);
-                re1.UserAgent = configList["user_agent"];
+                HttpWebRequest request;
+                request = (HttpWebRequest)WebRequest.Create(downloadString);
+                request.UserAgent = configList["user_agent"];
 
-                re1.Headers.Remove(HttpRequestHeader.Cookie);
-                re1.Headers.Add(HttpRequestHeader.Cookie, textBoxCoo);
+                request.Headers.Remove(HttpRequestHeader.Cookie);
+                request.Headers.Add(HttpRequestHeader.Cookie, textBoxCoo);
                 try
                 {
 
-                    WebResponse if1 = re1.GetResponse();
-                    Stream dataStreamIp = if1.GetResponseStream();
+                    WebResponse response = request.GetResponse();
+                    Stream dataStreamIp = response.GetResponseStream();
                     StreamReader readerIp = new StreamReader(dataStreamIp);
                     htmlres = readerIp.ReadToEnd();
 
                     readerIp.Close();
                     dataStreamIp.Close();
-                    if1.Close();
+                    response.Close();
 
                 }
                 catch (Exception ex)

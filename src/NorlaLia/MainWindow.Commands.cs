@@ -669,8 +669,8 @@ namespace NorlaLia
             try
             {
                 string[] subItems = null;
-                TextRange ss = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
-                string mySelection = ss.Text.Trim().ToLower();
+                TextRange selectionRange = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
+                string mySelection = selectionRange.Text.Trim().ToLower();
 
                 // Finds the first synonym group containing the selected word, matched in lower
                 // case.
@@ -707,35 +707,35 @@ namespace NorlaLia
         {
 
             MenuItem item = (MenuItem)sender;
-            string sss = (string)item.Header;
+            string synonym = (string)item.Header;
 
-            TextRange ss = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
-            string mySelection = ss.Text;
+            TextRange selectionRange = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
+            string mySelection = selectionRange.Text;
             // If the selection starts with a capital letter the synonym is capitalised to match.
             // An empty selection throws here.
             if (mySelection.Substring(0, 1).ToLower() != mySelection.Substring(0, 1))
             {
-                sss = sss.Substring(0, 1).ToUpper() + sss.Substring(1, sss.Length - 1);
+                synonym = synonym.Substring(0, 1).ToUpper() + synonym.Substring(1, synonym.Length - 1);
             }
 
             // Leading and trailing spaces of the selection are kept so replacing a word does not
             // merge it with its neighbours.
             if (mySelection.StartsWith(" ") & mySelection.EndsWith(" "))
             {
-                richTextBox1.Selection.Text = " " + sss + " ";
+                richTextBox1.Selection.Text = " " + synonym + " ";
                 return;
             }
             if (mySelection.StartsWith(" "))
             {
-                richTextBox1.Selection.Text = " " + sss;
+                richTextBox1.Selection.Text = " " + synonym;
                 return;
             }
             if (mySelection.EndsWith(" "))
             {
-                richTextBox1.Selection.Text = sss + " ";
+                richTextBox1.Selection.Text = synonym + " ";
                 return;
             }
-            richTextBox1.Selection.Text = sss;
+            richTextBox1.Selection.Text = synonym;
 
         }
         //Кнопочки поиска

@@ -42,40 +42,40 @@ namespace NorlaLia
             string[] stringSeparators = new string[] { "\r\n" };
 
 
-            string[] werauto_fix_urls = configList["auto_fix_urls"].Split('|');
+            string[] autoFixUrls = configList["auto_fix_urls"].Split('|');
 
 
-            string[] werttt = textBox1.Text.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
+            string[] urlLines = textBox1.Text.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
             textBox1.Text = "";
-            for (int ii = 0; ii < werttt.Length; ii++)
+            for (int ii = 0; ii < urlLines.Length; ii++)
             {
-                for (int i = 0; i < werauto_fix_urls.Length; i++)
+                for (int i = 0; i < autoFixUrls.Length; i++)
                 {
-                    if (werauto_fix_urls[i] != "")
+                    if (autoFixUrls[i] != "")
                     {
                         // A line break is appended once per non-empty fragment. The surplus empty
                         // lines are dropped by the RemoveEmptyEntries split below.
-                        werttt[ii] = werttt[ii].Replace(werauto_fix_urls[i], "") + "\r\n";
+                        urlLines[ii] = urlLines[ii].Replace(autoFixUrls[i], "") + "\r\n";
 
-                        if (werttt[ii].StartsWith("http%3A%2F%2F"))
+                        if (urlLines[ii].StartsWith("http%3A%2F%2F"))
                         {
-                            werttt[ii] = HttpUtility.UrlDecode(werttt[ii]);
+                            urlLines[ii] = HttpUtility.UrlDecode(urlLines[ii]);
                         }
                     }
                 }
-                textBox1.Text += werttt[ii] + "\r\n";
+                textBox1.Text += urlLines[ii] + "\r\n";
             }
 
-            werttt = textBox1.Text.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
+            urlLines = textBox1.Text.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
             textBox1.Text = "";
-            for (int ii = 0; ii < werttt.Length; ii++)
+            for (int ii = 0; ii < urlLines.Length; ii++)
             {
                 // auto_erase_urls is a regular expression, not a plain string. The duplicate check
                 // is a substring test on the text kept so far, so a line that occurs inside an
                 // earlier, longer line is also dropped.
-                if (!Regex.Match(werttt[ii], configList["auto_erase_urls"]).Success && !textBox1.Text.Contains(werttt[ii]))
+                if (!Regex.Match(urlLines[ii], configList["auto_erase_urls"]).Success && !textBox1.Text.Contains(urlLines[ii]))
                 {
-                    textBox1.Text += werttt[ii] + "\r\n";
+                    textBox1.Text += urlLines[ii] + "\r\n";
                 }
             }
 
@@ -88,9 +88,9 @@ namespace NorlaLia
 
         private void ribbonButtonLocalBase_Click(object sender, RoutedEventArgs e)
         {
-            FormBase ffff = new FormBase();
+            FormBase formBase = new FormBase();
 
-            if (ffff.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (formBase.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 LoadLocalBase();
             }

@@ -851,7 +851,7 @@ namespace NorlaLia
 
                 return allowClose;
             }
-            catch (Exception e8) { MessageBox.Show(e8.Message); }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
             // Reached only after an exception, so a failed check lets the window close.
             return true;
         }
