@@ -280,7 +280,6 @@ namespace NorlaLia{
                 if (reTryCount > 10) break;
                 
                 waitHandleCapcha.WaitOne();
-                Random randomnum = new Random();
                 Thread.Sleep(sleepTime);
 
                 HttpWebRequest request;

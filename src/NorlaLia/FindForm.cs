@@ -86,7 +86,7 @@ namespace NorlaLia
 
             int offsetLennthStart = Math.Abs(GetOffsetInTextLength(startingPoint,
                                                                         pointer));
-            int offsetNext = (int)direction == (int)LogicalDirection.Backward ?
+            int offsetNext = direction == LogicalDirection.Backward ?
                      -(offsetLennthStart / 2) : offsetLennthStart / 2;
             result = startingPoint.GetPositionAtOffset(offsetNext, direction);
             int offsetLengthResult = Math.Abs(GetOffsetInTextLength(startingPoint,
@@ -110,7 +110,7 @@ namespace NorlaLia
                 {
                     pointer = result;
                     offsetLennthStart = offsetLengthResult;
-                    offsetNext = (int)direction == (int)LogicalDirection.Backward ?
+                    offsetNext = direction == LogicalDirection.Backward ?
                      -(offsetLennthStart / 2) : offsetLennthStart / 2;
                     result = startingPoint.GetPositionAtOffset(offsetNext, direction);
                     offsetLengthResult = Math.Abs(GetOffsetInTextLength(startingPoint,
@@ -124,7 +124,7 @@ namespace NorlaLia
                     int offsetToPointer = startingPoint.GetOffsetToPosition(pointer);
                     int offsetMove = (Math.Abs(offsetToframe) + Math.Abs
                                                     (offsetToPointer)) / 2;
-                    if ((int)direction == (int)LogicalDirection.Backward)
+                    if (direction == LogicalDirection.Backward)
                     {
                         offsetMove = -offsetMove;
                     }

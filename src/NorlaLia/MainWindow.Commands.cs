@@ -40,7 +40,7 @@ namespace NorlaLia
             // The Restart button shares this handler; only it sets isReCheck, which keeps
             // siteResult and siteResultIgnoreList from being cleared in URL mode so earlier
             // results survive the new pass.
-            if (((Microsoft.Windows.Controls.Ribbon.RibbonButton)e.Source).Name.ToString() == "ribbonButtonRestart") isReCheck = true;
+            if (((Microsoft.Windows.Controls.Ribbon.RibbonButton)e.Source).Name == "ribbonButtonRestart") isReCheck = true;
 
             isExternalCheck = false;
             //Блокировка интерфейса
@@ -361,8 +361,7 @@ namespace NorlaLia
         private void RibbonApplicationMenuItemResultPrint_Click(object sender, RoutedEventArgs e)
         {
             PrintDialog prntDlg = new PrintDialog();
-            Nullable<bool> boolDlg = prntDlg.ShowDialog();
-            if (boolDlg == true && boolDlg != null)
+            if (prntDlg.ShowDialog() == true)
             {
 
                 // The result is copied through a XAML stream into a new FlowDocument so paginating
@@ -447,8 +446,7 @@ namespace NorlaLia
         private void RibbonApplicationMenuItemPrint_Click(object sender, RoutedEventArgs e)
         {
             PrintDialog prntDlg = new PrintDialog();
-            Nullable<bool> boolDlg = prntDlg.ShowDialog();
-            if (boolDlg == true && boolDlg != null)
+            if (prntDlg.ShowDialog() == true)
             {
                 TextRange txtRange5 = new TextRange(richTextBox1.Document.ContentStart, richTextBox1.Document.ContentEnd);
                 MemoryStream ms5 = new MemoryStream();
@@ -534,7 +532,6 @@ namespace NorlaLia
                     stG = HtmlRemoval.StripTagsRegex(stG);
 
                     //Записываем полученный контент текста в текстбокс
-                    MemoryStream mStream = new MemoryStream(Encoding.Unicode.GetBytes(stG));
                     // Tags are stripped and doubled line breaks collapsed before the text replaces
                     // the whole editor content.
                     TextRange tr5 = new TextRange(richTextBox1.Document.ContentStart, richTextBox1.Document.ContentEnd); tr5.Text = stG.Replace("\r\n\r\n", "\r\n");

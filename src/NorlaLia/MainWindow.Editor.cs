@@ -98,8 +98,7 @@ namespace NorlaLia
             range.Save(fs, DataFormats.Rtf);
              // SaveAsMethod and the MD5 change tracking both rely on this string; changing the
              // encoding changes the saved bytes and the stored hashes.
-             var rtfText = Encoding.Default.GetString(fs.ToArray());
-             return rtfText;
+             return Encoding.Default.GetString(fs.ToArray());
         }
 
         /// <summary>
@@ -112,12 +111,7 @@ namespace NorlaLia
             TextRange range = new TextRange(
                          richTextBox.Document.ContentStart,
                          richTextBox.Document.ContentEnd);
-            var txt = "";
-
-             txt = range.Text;
-
-
-            return txt;
+            return range.Text;
         }
 
      
@@ -479,11 +473,6 @@ namespace NorlaLia
                     }
 
 
-                    TextRange range = new TextRange(
-                         richTextBox1.Document.ContentStart,
-                         richTextBox1.Document.ContentEnd);
-
-
                     initialStateModes[currentMode] = MyMD5.getMd5Hash(getRTF(richTextBox1));
                     this.Title = "Плагиата.НЕТ " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version
                                              + " - " + openedFile;
@@ -549,9 +538,7 @@ namespace NorlaLia
                     using (StreamReader streamReader = new StreamReader(openFileName, HtmlRemoval.GetEncoding(openFileName)))
                     {
 
-                        FileInfo fileInfo = null;
-
-                        fileInfo = new FileInfo(openFileName);
+                        FileInfo fileInfo = new FileInfo(openFileName);
                         var text = "";
                         // The buffer is sized by the file's byte length, which is at least the
                         // character count for any encoding. Only the characters each Read returns
@@ -740,9 +727,8 @@ namespace NorlaLia
         private void ribbonButtonHighlightColor_Click(object sender, RoutedEventArgs e)
         {
             ColorPicker.ColorDialog cp = new ColorPicker.ColorDialog();
-            var temp = cp.ShowDialog();
             // ShowDialog returns a nullable bool; only an explicit true applies the colour.
-            if (temp == true)
+            if (cp.ShowDialog() == true)
             {
                 {
                     TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);
@@ -755,8 +741,7 @@ namespace NorlaLia
         private void ribbonButtonTextColor_Click(object sender, RoutedEventArgs e)
         {
             ColorPicker.ColorDialog cp = new ColorPicker.ColorDialog();
-            var temp = cp.ShowDialog();
-            if (temp == true)
+            if (cp.ShowDialog() == true)
             {
                 {
                     TextRange tr = new TextRange(richTextBox1.Selection.Start, richTextBox1.Selection.End);

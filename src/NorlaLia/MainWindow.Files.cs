@@ -170,7 +170,7 @@ namespace NorlaLia
                 
 
 
-                this.Title = "Плагиата.НЕТ " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()+ " - " + openedFile;
+                this.Title = "Плагиата.НЕТ " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version + " - " + openedFile;
             }
         }
 

@@ -134,7 +134,7 @@ namespace NorlaLia
                 }
                 // The loop stops as soon as the result passes ignorePerc. The returned value is
                 // then a lower bound, only good for a threshold check.
-                copyPerc = (double)matchCount / (double)wordsArray.Length * 100;
+                copyPerc = (double)matchCount / wordsArray.Length * 100;
                 
                 if (copyPerc > ignorePerc)
                 {
@@ -175,7 +175,7 @@ namespace NorlaLia
 
                 // Divides by maxVariants, so rows not yet checked count as misses. As above, the
                 // loop stops early once ignorePerc is exceeded.
-                copyPerc = (double)matchCount / (double)maxVariants * 100;
+                copyPerc = (double)matchCount / maxVariants * 100;
 
                 if (copyPerc > ignorePerc)
                 {
