@@ -671,11 +671,11 @@ namespace NorlaLia
 
                 // Finds the first synonym group containing the selected word, matched in lower
                 // case.
-                for (int i = 0; i < synBase2.Count; i++)
+                for (int i = 0; i < synBase.Count; i++)
                 {
-                    if (synBase2[i].Contains(mySelection))
+                    if (synBase[i].Contains(mySelection))
                     {
-                        subItems = synBase2[i].ToArray();
+                        subItems = synBase[i].ToArray();
                         break;
                     }
                 }

@@ -47,7 +47,7 @@ namespace NorlaLia
             // complete before copyRTF returns, even when called from a worker thread.
             target.Dispatcher.Invoke(DispatcherPriority.Send, new Action(delegate ()
             {
-                // Each call replaces streamForRTFCopy with a new stream; pastRTF reads this stream
+                // Each call replaces streamForRTFCopy with a new stream; pasteRTF reads this stream
                 // and disposes it, so every paste needs a fresh copy first.
                 streamForRTFCopy = new MemoryStream();
                 TextRange range = new TextRange(
@@ -64,7 +64,7 @@ namespace NorlaLia
         /// Requires a prior copyRTF into streamForRTFCopy; the stream is disposed here, so a second
         /// paste without a new copy reads a disposed stream.
         /// </summary>
-        public void pastRTF(RichTextBox target)
+        public void pasteRTF(RichTextBox target)
         {
            
 

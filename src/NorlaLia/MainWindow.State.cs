@@ -38,7 +38,7 @@ namespace NorlaLia
         private SortedList<string, string> siteResult = new SortedList<string, string>();
         private List<string> siteResultIgnoreList = new List<string>();
         private ObservableCollection<Person> rows = new ObservableCollection<Person>();
-        private List<List<string>> synBase2 = new List<List<string>>();
+        private List<List<string>> synBase = new List<List<string>>();
         private List<string> spellBase = new List<string>();
         // Параметры режима проверки, в порядке значений группы config_modes.xml
         // (тот же порядок, что у configListModes в RibbonWindow_Activated)
@@ -58,7 +58,7 @@ namespace NorlaLia
         private string appDir = "";
         internal string eregiSpaceConv = @"\s+";
         private string[] initialStateModes = new string[2];
-        private bool firstTimeActivatedTest1 = true;
+        private bool firstTimeActivated = true;
         private string openedFile = "Новый документ";
         private string documentRtf = "";
         private string defEncoding = "utf8";

@@ -50,7 +50,7 @@ namespace NorlaLia
             }
 
             // Если первая загрузка
-            if (firstTimeActivatedTest1)
+            if (firstTimeActivated)
             {
                 // Перемещаем значения шрифтов в object и загружаем значения в отдельный array
                 for (int i = 0; i < comboBoxFont3.Items.Count; i++)
@@ -75,7 +75,7 @@ namespace NorlaLia
             }
 
             // Если первая загрузка - загрузка доп. конфигурационных файлов
-            if (firstTimeActivatedTest1)
+            if (firstTimeActivated)
             {
                 myCollection.Add(TextDecorator.DashedUnderline());
 
@@ -163,10 +163,10 @@ namespace NorlaLia
                     comboBoxModeMainParent.Text = "Пользовательский";
 
                 // Загружаем список синонимов + диактрических знаков
-                synBase2 = SynMethods.LoadSyns(appDir);
+                synBase = SynMethods.LoadSyns(appDir);
                 // Base synonyms are loaded first and word forms are appended after them, so
                 // lookups by position see the base entries first.
-                synBase2.AddRange(SynMethods.LoadSynsForms(appDir));
+                synBase.AddRange(SynMethods.LoadSynsForms(appDir));
 
                 // Загружаем список слов с диактрическими знаками +слов подходящих по спеллчекеру
                 spellBase = SynMethods.LoadSpell(appDir);
@@ -288,7 +288,7 @@ namespace NorlaLia
             this.Title = "Плагиата.НЕТ " + Assembly.GetExecutingAssembly().GetName().Version + " - " + openedFile;
 
             // Загружаем cash in first time only
-            if (firstTimeActivatedTest1)
+            if (firstTimeActivated)
             {
                 LoadSeCash();
                 LoadMirrors();
@@ -302,7 +302,7 @@ namespace NorlaLia
             }
 
             // Если первая загрузка и включено автосканирование - запускаем новую тему
-            if (firstTimeActivatedTest1 & autoTestEnabled == "on")
+            if (firstTimeActivated & autoTestEnabled == "on")
             {
                 // The background thread at lowest priority does not keep the process alive after
                 // the window closes.
@@ -315,7 +315,7 @@ namespace NorlaLia
             }
 
             // Выставляем, что уже запускался
-            firstTimeActivatedTest1 = false;
+            firstTimeActivated = false;
         }
 
 
@@ -653,7 +653,7 @@ namespace NorlaLia
 
                         // Save text to temp rtf field text and to highlight
                         copyRTFDirect(richTextBox1);
-                        pastRTFDirect(richTextBoxTempDocArray[0]);
+                        pasteRTFDirect(richTextBoxTempDocArray[0]);
 
                         testText = GetTextFixed(richTextBox1);
 
@@ -943,7 +943,7 @@ namespace NorlaLia
             this.Dispatcher.Invoke((ThreadStart)delegate()
             {
                 if (text != null)
-                    addHyperlink2(rt, text, "");
+                    addHyperlinkDirect(rt, text, "");
             });
         }
 
@@ -952,11 +952,11 @@ namespace NorlaLia
             this.Dispatcher.Invoke((ThreadStart)delegate()
             {
                 if (text != null & link != null)
-                    addHyperlink2(rt, text, link);
+                    addHyperlinkDirect(rt, text, link);
             });
         }
 
-        private void addHyperlink2(RichTextBox rt, string text, string link)
+        private void addHyperlinkDirect(RichTextBox rt, string text, string link)
         {
             Paragraph p = new Paragraph();
 
@@ -1004,11 +1004,11 @@ namespace NorlaLia
             this.Dispatcher.Invoke((ThreadStart)delegate()
             {
                 if (text != null)
-                    addTextBig2(target, text);
+                    addTextBigDirect(target, text);
             });
         }
 
-        public void addTextBig2(RichTextBox target, string text)
+        public void addTextBigDirect(RichTextBox target, string text)
         {
             try
             {
@@ -1060,7 +1060,7 @@ namespace NorlaLia
             range.Save(streamForRTFCopy, DataFormats.Rtf);
         }
 
-        public void pastRTFDirect(RichTextBox target)
+        public void pasteRTFDirect(RichTextBox target)
         {
             TextRange range = new TextRange(target.Document.ContentStart, target.Document.ContentEnd);
             // Load reads from the stream's current position; copyRTFDirect left it at the end.
